@@ -64,7 +64,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
         /// <param name="lowWord">Valore del LOW WORD</param>
         public static int setLowWord(ref int value, int lowWord)
         {
-            return value = value | lowWord;
+            return value = (value & ~0xFFFF) | (lowWord & 0xFFFF);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
         /// <param name="index">bit di partenza</param>
         public static int getLowWord(int value, int index)
         {
-            return ((int)(value & 0xFFFFFFFFL));
+            return ((int)(value & 0xFFFFL));
         }
     }
 }

@@ -8,6 +8,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
     {
         public static double ?CalcolaDeviazioneStandard(List<double> valori)
         {
+            valori = valori.Where(x => !double.IsNaN(x)).ToList();
             int numValori = valori.Count(x => !double.IsNaN(x));
 
             if (numValori == 0)
@@ -24,6 +25,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
 
         public static double ?CalcolaPercentile(List<double> valori, double percentuale)
         {
+            valori = valori.Where(x => !double.IsNaN(x)).ToList();
             int numValori = valori.Count(x => !double.IsNaN(x));
 
             if(numValori == 0)

@@ -13,7 +13,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
                 case "bigint":
                     return System.Data.SqlDbType.BigInt;
                     break;
-                case "binaria":
+                case "binary":
                     return System.Data.SqlDbType.VarBinary;
                     break;
                 case "bit":
@@ -40,7 +40,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
                 case "float":
                     return System.Data.SqlDbType.Float;
                     break;
-                case "immagine":
+                case "image":
                     return System.Data.SqlDbType.Binary;
                     break;
                 case "int":
@@ -235,7 +235,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
                   case "bigint":
                       return typeof(Int64);
                       break;
-                  case "binaria":
+                  case "binary":
                       return typeof(Byte[]);
                       break;
                   case "bit":
@@ -265,7 +265,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities
                   case "float":
                       return typeof(Double);
                       break;
-                  case "immagine":
+                  case "image":
                       return typeof(Byte[]);
                       break;
                   case "int":
