@@ -1,5 +1,4 @@
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.StaticData;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Common;
 using System;
 

@@ -41,7 +41,7 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances
             try
             {
                 // Any engine type other than SQLSERVER falls through to the Oracle implementation.
-                if (dataAccess.DBEngineType == DBEngineType.SQLSERVER)
+                if (dataAccess.DBEngineType == DBEngineType.SQLServer)
                 {
                     m_ADOServerInstances = new SQLServerInstances(dataAccess);
                 }
@@ -81,7 +81,7 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances
 
                 // Any engine type other than SQLSERVER gets the Oracle implementation, even when a
                 // local connection string is given.
-                if (Constants.CurrentDBEngineType == DBEngineType.SQLSERVER)
+                if (Constants.CurrentDBEngineType == DBEngineType.SQLServer)
                     m_ADOServerInstances = new SQLServerInstances(connString);
                 else
                     m_ADOServerInstances = new ORACLEServerInstances(connString);

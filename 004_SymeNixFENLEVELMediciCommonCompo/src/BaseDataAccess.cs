@@ -176,7 +176,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess
             try
             {
                 // SqlServer
-                if (this.DBEngineType == DBEngineType.SQLSERVER2005)
+                if (this.DBEngineType == DBEngineType.SQLServer)
                 {
                     // The prefix chosen here drives every name built by GetParameterName and
                     // GetNewId.
@@ -234,7 +234,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess
                 this.keepConnectionOpen = true;
 
                 // SqlServer
-                if (this.DBEngineType == DBEngineType.SQLSERVER2005)
+                if (this.DBEngineType == DBEngineType.SQLServer)
                 {
                     this.m_ParameterPrefix = "@";
                 }
@@ -275,7 +275,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess
 
                 // Each engine's own connection type starts the transaction. The result is stored
                 // so CheckCommand attaches it to every later execution.
-                if (this.DBEngineType == DBEngineType.SQLSERVER2005)
+                if (this.DBEngineType == DBEngineType.SQLServer)
                 {
                     this.Transaction = ((SqlConnection)this.m_Connection).BeginTransaction();
                     return this.Transaction;
@@ -438,7 +438,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess
                 DbDataAdapter m_Adapter;
 
                 // SqlSever
-                if (this.DBEngineType == DBEngineType.SQLSERVER2005)
+                if (this.DBEngineType == DBEngineType.SQLServer)
                 {
                     m_Adapter = new SqlDataAdapter((SqlCommand)this.Command);
                 }
@@ -500,7 +500,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess
                 DbDataAdapter m_Adapter;
 
                 // SqlSever
-                if (this.DBEngineType == DBEngineType.SQLSERVER2005)
+                if (this.DBEngineType == DBEngineType.SQLServer)
                 {
                     m_Adapter = new SqlDataAdapter((SqlCommand)this.Command);
                 }

@@ -16,9 +16,9 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.ADOModels
     {
         #region CTORs
 
-        public SQLServerInstances() : base(DBEngineType.SQLSERVER) { }
+        public SQLServerInstances() : base(DBEngineType.SQLServer) { }
 
-        public SQLServerInstances(string ConnectionString) : base(ConnectionString, DBEngineType.SQLSERVER) { }
+        public SQLServerInstances(string ConnectionString) : base(ConnectionString, DBEngineType.SQLServer) { }
 
         public SQLServerInstances(BaseDataAccess dataAccess) : base(dataAccess) { }
 

@@ -144,7 +144,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess.Configuration
 					}
 					return connectionString;
                 }
-                else if (this.DBType == DBEngineType.Oracle)
+                else if (this.DBType == DBEngineType.ORACLE)
                 {
                     // Uses only server, user, password and PersistSecurityInfo. Database, Encrypt,
                     // the timeout and IntegratedSecurity are ignored here.
@@ -156,7 +156,7 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess.Configuration
                         PersistSecurityInfo = this.PersistSecurityInfo
                     }.ConnectionString;
                 }
-                else if (this.DBType == DBEngineType.DevartOracle)
+                else if (this.DBType == DBEngineType.ORACLE_MANAGED_DATA_ACCESS)
                 {
                     // DevartOracle is built with the Oracle.ManagedDataAccess builder from the
                     // same four values.

@@ -67,7 +67,7 @@ Constants.CurrentDBEngineType = m_ConnectionStringsManager.m_ConfigSettings.Conn
                 // DevartOracle.
                 if (DbType == DBEngineType.SQLServer)
                     return string.Format("metadata=res://{1}/EFModels.SQLModel.csdl|res://{1}/EFModels.SQLModel.ssdl|res://{1}/EFModels.SQLModel.msl;provider=System.Data.SqlClient;provider connection string=\"{0};App=EntityFramework\"", m_ConfigSettings.ConnectionInfos[ConnectionName].ConnectionString, Assembly.GetCallingAssembly().GetName().Name);
-                else if (DbType == DBEngineType.Oracle)
+                else if (DbType == DBEngineType.ORACLE)
                     return string.Format("metadata=res://{1}/Models.ORACLEModel.csdl|res://{1}/Models.ORACLEModel.ssdl|res://{1}/Models.ORACLEModel.msl;provider=Oracle.ManagedDataAccess.Client;provider connection string=\"{0}\"", m_ConfigSettings.ConnectionInfos[ConnectionName].ConnectionString, Assembly.GetCallingAssembly().GetName().Name);
                 else
                     throw new System.Exception(string.Format("Il tipo di database {0} non è supportato", DbType.ToString()));
