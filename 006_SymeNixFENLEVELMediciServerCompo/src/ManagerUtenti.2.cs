@@ -5,12 +5,9 @@ using System.Security.Cryptography;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.BaseClasses;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Logger;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.ADOModels;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.Models;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Common;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.ETLDAPGroup;
 
 namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
 {

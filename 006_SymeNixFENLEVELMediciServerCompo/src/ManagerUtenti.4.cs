@@ -6,14 +6,12 @@ using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.ADOModels;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.Models;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions.ServerExceptions;
+using static SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
 
 namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
 {
-	public class ManagerUtenti
+	public partial class ManagerUtenti
 	{
-		private ADOUtenti m_ADOUtenti;
 
 		public ServiceResult<LoginOperatore> GetLoginOperatore(int idLogin, int idOper)
 		{

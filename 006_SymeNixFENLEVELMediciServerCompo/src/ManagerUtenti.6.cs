@@ -7,15 +7,10 @@ using SymeNix.FENLEVEL.Medici.CommonComponents.Core.BaseClasses;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 using System.Collections.ObjectModel;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Enums;
 using System.Diagnostics.Eventing.Reader;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Centri;
 using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Mail;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.ExternalSections;
 using System.Security.Principal;
 using System.Security.Cryptography;
-using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Cartelle.DTO;
 
 namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
 {

@@ -4,20 +4,15 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Security.Cryptography;
 using ETLDAPNet;
-using SymeNix.FENLEVEL.Medici.CommonComponents.ADOModels;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.BaseClasses;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utils;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Logging.Enums;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.AccessControl;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Common;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Interfaces;
+using static SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.ADOModels;
 using SymeNix.OpenLDAP;
 using System.Data.Common;
-using SymeNix.FENLEVEL.Medici.CommonComponents.ProxyModels;
 
 namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
 {

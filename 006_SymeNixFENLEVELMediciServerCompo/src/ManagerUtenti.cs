@@ -9,7 +9,7 @@ using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Utilities;
 using SymeNix.FENLEVEL.Medici.CommonComponents.DataAccess.Configuration;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Common;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
-using SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
+using static SymeNix.FENLEVEL.Medici.ServerComponents.ServerInstances.Instances;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.ADOModels;
 using System.Security.Cryptography;
 using SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.Models;
@@ -63,11 +63,11 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
                 // Setto la tipologia di db di riferimento
                 if (appsett == 2)
                 {
-                    Constants.CurrentDBEngineType = DBEngineType.Oracle_OCI;
+                    Constants.CurrentDBEngineType = DBEngineType.ORACLE;
                 }
                 else
                 {
-                    Constants.CurrentDBEngineType = DBEngineType.SQL;
+                    Constants.CurrentDBEngineType = DBEngineType.SQLServer;
                 }
 
                 string connectionString;
@@ -82,7 +82,7 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
                     connectionString = localConnectionString;
                 }
 
-                if (Constants.CurrentDBEngineType == DBEngineType.SQL)
+                if (Constants.CurrentDBEngineType == DBEngineType.SQLServer)
                 {
                     m_ADOUtenti = new SQLUtenti(connectionString);
                 }

@@ -1,4 +1,3 @@
-using SymeNix.FENLEVEL.Medici.Core.DataAccess;
 
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
 
@@ -10,7 +9,7 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.Models
     /// </summary>
     internal class MMG
     {
-        internal MMG() { }
+        public MMG() { }
         public int? IdMMG { get; set; }
         public string Nominativo { get; set; }
         public string CognomeMMG { get; set; }

@@ -1,6 +1,5 @@
 using System;
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
-using SymeNix.FENLEVEL.Medici.Core.DataAccess;
 
 namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti.Models
 {

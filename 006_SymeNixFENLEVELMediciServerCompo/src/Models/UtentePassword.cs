@@ -1,4 +1,3 @@
-using SymeNix.FENLEVEL.Medici.Core.DataAccess;
 
 using SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti;
 

@@ -1,0 +1,11 @@
+namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti
+{
+    /// <summary>
+    /// Azione che il client deve compiere dopo l'accesso.
+    /// </summary>
+    public enum PostLoginAction
+    {
+        ForzaAggiornaPassword,
+        ChangePassword,
+    }
+}
