@@ -59,8 +59,9 @@ namespace SqlServerStandIn
 
         public static string Translate(string statement)
         {
-            string sql = statement.Trim();
+            string sql = OutsideLiterals(statement, part => Regex.Replace(part, "--[^\n]*", "")).Trim();
             if (sql.Length == 0) return null;
+            bool ddl = Regex.IsMatch(sql, @"^(CREATE|ALTER)\s", I);
 
             sql = OutsideLiterals(sql, part =>
             {
@@ -72,7 +73,7 @@ namespace SqlServerStandIn
                 part = Regex.Replace(part, @"\bINFORMATION_SCHEMA\.(\w+)(\s+(?:AS\s+)?(?!(?:WHERE|INNER|LEFT|RIGHT|JOIN|ON|ORDER|GROUP)\b)\w+)?",
                     m => $"(SELECT * FROM information_schema.{m.Groups[1].Value} WHERE {(Regex.IsMatch(m.Groups[1].Value, "^(TABLES|COLUMNS)$", I) ? "TABLE_SCHEMA" : "CONSTRAINT_SCHEMA")} = DATABASE())"
                          + (m.Groups[2].Success ? m.Groups[2].Value : " AS " + m.Groups[1].Value), I);
-                if (Regex.IsMatch(part, @"^\s*(CREATE|ALTER)\s", I) || Regex.IsMatch(sql, @"^\s*(CREATE|ALTER)\s", I))
+                if (ddl)
                 {
                     part = Regex.Replace(part, @"^(\s*)CREATE\s+TYPE\s+(`?)(\w+)`?\s+AS\s+TABLE\b", m => m.Groups[1].Value + "CREATE TABLE `" + TypeTable(m.Groups[3].Value) + "`", I);
                     part = Regex.Replace(part, @"\bsmalldatetime\b", "DATETIME", I);
