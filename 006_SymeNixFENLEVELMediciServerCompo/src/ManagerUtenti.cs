@@ -147,7 +147,6 @@ namespace SymeNix.FENLEVEL.Medici.ServerComponents.Utenti
                         // Aggiorno
                         Instance.Centri.ForEach(l => l.ShowPinCodeLogin = showPinCode);
                     }
-                    else
                     {
                         // Ragiono mediante le impostazioni specifiche di ciascun centro
                         for (int i = 0; i < impMods.Count; i++)

@@ -89,7 +89,12 @@ namespace SqlServerStandIn
                 }
                 return part;
             });
-            return TranslateTop(sql);
+            sql = TranslateTop(sql);
+            // SQL Server accepts table-qualified columns in the ORDER BY of a UNION; MariaDB wants the bare names.
+            int orderBy = sql.LastIndexOf("ORDER BY", System.StringComparison.OrdinalIgnoreCase);
+            if (orderBy > 0 && Regex.IsMatch(sql.Substring(0, orderBy), @"\bUNION\b", I) && sql.IndexOf(')', orderBy) < 0)
+                sql = sql.Substring(0, orderBy) + Regex.Replace(sql.Substring(orderBy), @"\b\w+\.(\w+)", "$1");
+            return sql;
         }
 
         /// <summary>SELECT TOP n / TOP(n) becomes a LIMIT at the end of that SELECT's scope.</summary>
