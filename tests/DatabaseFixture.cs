@@ -81,7 +81,7 @@ namespace Tests
             return dir.FullName;
         }
 
-        private static int FreePort()
+        internal static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -90,7 +90,7 @@ namespace Tests
             return free;
         }
 
-        private static void WaitForPort(int port)
+        internal static void WaitForPort(int port)
         {
             for (int i = 0; i < 300; i++)
             {

@@ -41,7 +41,7 @@ namespace SymeNix.StratificazioneRischioCV.ServerManager
         {
             switch (tipoDB)
             {
-                case (int)DBEngineType.SqlServer:
+                case (int)DBEngineType.SQLServer:
                     dbInterface = new SqlServerStratificazioneRischioCV(connStr);
                     break;
                 case 2:
@@ -202,7 +202,7 @@ namespace SymeNix.StratificazioneRischioCV.ServerManager
         {
             string resourcePath;
 
-            if (Constants.CurrentDBEngineType == DBEngineType.SqlServer)
+            if (Constants.CurrentDBEngineType == DBEngineType.SQLServer)
                 resourcePath = "SymeNix.StratificazioneRischioCV.ServerManager.Script.SQL." + resourceName;
             else
                 resourcePath = "SymeNix.StratificazioneRischioCV.ServerManager.Script.Oracle." + resourceName;
