@@ -1,6 +1,5 @@
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.CustomControls;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.MessageBox;
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Notification;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.NotifyControl;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Properties;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Validation;

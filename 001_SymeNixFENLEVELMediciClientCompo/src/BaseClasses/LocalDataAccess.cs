@@ -45,7 +45,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.BaseClasses
                     // Sets the engine type process-wide, so any code that reads
                     // Constants.CurrentDBEngineType depends on this type having been initialised
                     // first.
-                    Constants.CurrentDBEngineType = DBEngineType.Oracle;
+                    Constants.CurrentDBEngineType = DBEngineType.ORACLE;
                     OracleConnectionStringBuilder builder = new OracleConnectionStringBuilder();
                     builder.DataSource = ConfigurationManager.AppSettings["Servername"];
                     builder.UserID = username;
@@ -55,7 +55,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.BaseClasses
                 }
                 else
                 {
-                    Constants.CurrentDBEngineType = DBEngineType.SqlServer;
+                    Constants.CurrentDBEngineType = DBEngineType.SQLServer;
                     // Only the exact lowercase string "true" turns on integrated security; "True"
                     // uses the configured user and password.
                     if (ConfigurationManager.AppSettings["Trusted_Connection"] == "true")

@@ -1,8 +1,5 @@
 using System;
 using System.Windows;
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Common.ListViewHelper;
-using SymeNix.FENLEVEL.Medici.CommonComponents.BusinessEntities;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Common;
 using System.Windows.Controls;
 namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Common
 {

@@ -5,7 +5,6 @@ using System.Windows;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.MessageBox;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Common;
 using System.Windows.Input;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Common;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 
 namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.CustomControls

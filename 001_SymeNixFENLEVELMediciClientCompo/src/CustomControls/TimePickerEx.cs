@@ -82,7 +82,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.CustomControls
         public static readonly DependencyProperty TextsProperty =
             DependencyProperty.Register("Texts",
             typeof(string), typeof(TimePickerEx),
-            new PropertyMetadata(OnTextChanged));
+            new PropertyMetadata(string.Empty, OnTextChanged));
 
         public string Texts
         {

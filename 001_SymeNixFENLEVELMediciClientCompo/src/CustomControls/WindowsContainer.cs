@@ -207,7 +207,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.CustomControls
         public void CloseAllWindows()
         {
             //chiudo tutti gli Window standard
-            m_OpenWindows.ForEach(win => { win.Close(true); });
+            m_OpenWindows.ToList().ForEach(win => { win.Close(true); });
             //chiudo tutti gli Window custom
             int counter = m_OpenOtherWindows.Count;
             // Iterating from the end keeps the indices valid if closing a window removes it from

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Shared.Entities.Log;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Shared.Entities.Remoting;
 
 using System.Windows;
 using System.Windows.Automation;
@@ -18,7 +16,6 @@ using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Windows;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Properties;
 
 
-using ServerInstances;
 
 namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.MessageBox
 {

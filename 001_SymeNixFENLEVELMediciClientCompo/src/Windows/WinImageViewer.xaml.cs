@@ -29,7 +29,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Windows
             set { SetValue(ImageProperty, value); }
         }
 
-        public static readonly DependencyProperty TitoloProperty = DependencyProperty.Register("Titolo", typeof(string), typeof(WinImageViewer), new PropertyMetadata(Resources.TITLE_VISUALIZZA_IMMAGINE));
+        public static readonly DependencyProperty TitoloProperty = DependencyProperty.Register("Titolo", typeof(string), typeof(WinImageViewer), new PropertyMetadata(Properties.Resources.TITLE_VISUALIZZA_IMMAGINE));
         public string Titolo
         {
             get { return (string)GetValue(TitoloProperty); }

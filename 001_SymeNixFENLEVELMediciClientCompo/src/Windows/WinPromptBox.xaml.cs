@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Common;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.MessageBox;
-using SymeNix.FENLEVEL.Medici.CommonComponents.Core.EventArgs;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 
 namespace SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Windows

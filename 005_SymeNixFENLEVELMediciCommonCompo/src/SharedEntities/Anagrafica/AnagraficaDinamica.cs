@@ -9,6 +9,18 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Anagrafica
     {
         public event PropertyChangedEventHandler PropertyChanged;
 
+        public System.Collections.Generic.List<Eventi.EventoClient> Eventi { get; set; }
+
+        /// <summary>
+        /// Riga di dettaglio del paziente: cognome, nome e data di nascita.
+        /// </summary>
+        public string StringaDettaglio => $"{Cognome} {Nome} {DDN:d}".Trim();
+
+        /// <summary>
+        /// Seconda riga di dettaglio: codice fiscale.
+        /// </summary>
+        public string StringaDettaglioBassa => CodFiscale;
+
         public void OnPropertyChanged(string propertyName)
         {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));

@@ -5,5 +5,8 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Anagrafica
     /// </summary>
     public class CodificaAnagrafica
     {
+        public short? IdCodifica { get; set; }
+        public string Codice { get; set; }
+        public string Descrizione { get; set; }
     }
 }

@@ -6,6 +6,9 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti
     public enum PostLoginAction
     {
         ForzaAggiornaPassword,
+        PASSWORDSCADUTA = ForzaAggiornaPassword,
         ChangePassword,
+        LDAPOKWITHMESSAGE = ChangePassword,
+        FORZACAMBIODATI,
     }
 }

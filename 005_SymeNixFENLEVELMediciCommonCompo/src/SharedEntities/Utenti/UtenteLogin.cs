@@ -27,6 +27,12 @@ namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Utenti
         public ScoreQCentro ScoreQCentro { get; set; }
         public System.Collections.Generic.List<PermessoDato> ListaPermessoDato { get; set; }
         public string LdapPwd { get; set; }
+        public System.DateTime LastRequest { get; set; }
+        public OAuth OAuth { get; set; }
+        /// <summary>
+        /// La sessione è terminata e l'utente deve rientrare.
+        /// </summary>
+        public bool Logout { get; set; }
         public string SAMLAssertion { get; set; }
 
         public bool IsAdmin => Amministratore;

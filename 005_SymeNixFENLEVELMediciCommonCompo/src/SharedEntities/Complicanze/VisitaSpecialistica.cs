@@ -1,0 +1,9 @@
+namespace SymeNix.FENLEVEL.Medici.CommonComponents.SharedEntities.Complicanze
+{
+    /// <summary>
+    /// Visita specialistica.
+    /// </summary>
+    public class VisitaSpecialistica
+    {
+    }
+}
