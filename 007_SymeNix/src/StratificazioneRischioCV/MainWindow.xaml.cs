@@ -43,7 +43,7 @@ namespace SymeNix.StratificazioneRischioCV
             this.Loaded += MainWindow_Loaded;
             // The first navigation goes to login with no side pages; it runs before Loaded, so the
             // auth check and notify area are not wired yet.
-            _contentNavigator.GotoPage(null, Pages.PGLOGIN, Pages.NONE, Pages.NONE);
+            _contentNavigator.GotoPage(null, Pages.PAGE_LOGIN, Pages.EMPTY_PAGE, Pages.EMPTY_PAGE);
 
             // Tolgo i KeyBinding per il browser back/forward e refresh con F5
             NavigationCommands.BrowseBack.InputGestures.Clear();

@@ -1,9 +1,7 @@
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls;
 using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.BaseClasses;
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Extra;
 using SymeNix.StratificazioneRischioCV.Common;
 using SymeNix.StratificazioneRischioCV.ServerManager.Componenti;
-using SymeNix.StratificazioneRischioCV.ServerManager.DataAccess;
 using SymeNix.FENLEVEL.Medici.ClientComponents.Utenti;
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
 using SymeNix.StratificazioneRischioCV.ServerManager.Componenti;
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Instances;
+using static SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Instances;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

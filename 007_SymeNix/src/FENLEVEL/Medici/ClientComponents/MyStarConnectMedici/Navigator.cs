@@ -13,7 +13,7 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.MyStarConnectMedici
         /// </summary>
         private ContentNavigationEventArgs m_LastRequest = new ContentNavigationEventArgs();
 
-        public override bool GotoPage(BasePage SourcePage, Pages MainPage, Pages LeftPage = Pages.NONE, Pages RightPage = Pages.NONE)
+        public override bool GotoPage(BasePage SourcePage, Pages MainPage, Pages LeftPage = Pages.EMPTY_PAGE, Pages RightPage = Pages.EMPTY_PAGE)
         {
             // Imposto le invormazioni della navigazione
             ContentNavigationEventArgs Navigation = new ContentNavigationEventArgs() { CancelNavigation = false, FromPage = SourcePage };
@@ -79,18 +79,18 @@ namespace SymeNix.FENLEVEL.Medici.ClientComponents.MyStarConnectMedici
         {
             switch (Page)
             {
-                case Pages.NONE:
+                case Pages.EMPTY_PAGE:
                     return null;
-                case Pages.LAST:
+                case Pages.SAME_PAGE:
                     return CurrentPage;
 
-                case Pages.PGLOGIN:
+                case Pages.PAGE_LOGIN:
                     // A new page is created only when the area does not already show one of this
                     // type; otherwise the existing instance is reused with its state.
                     if (!(CurrentPage is PgLogin))
                         return new PgLogin(this);
                     return CurrentPage;
-                case Pages.CERCA_PAZIENTE:
+                case Pages.PAGE_STRATIFICAZIONE_RISCHIO_CV:
                     if (!(CurrentPage is PgStratificazioneRischioCV))
                         return new PgStratificazioneRischioCV(this);
                     return CurrentPage;

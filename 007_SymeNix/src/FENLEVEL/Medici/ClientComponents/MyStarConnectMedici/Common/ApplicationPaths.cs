@@ -1,4 +1,3 @@
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Instances;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 using System;
 using System.Security.Principal;

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using SymeNix.FENLEVEL.Medici.CommonComponents.Core.Exceptions;
 using System.ComponentModel;
-using SymeNix.FENLEVEL.Medici.ClientComponents.CommonControls.Instances;
 using Newtonsoft.Json;
 
 namespace SymeNix.FENLEVEL.Medici.ClientComponents.MyStarConnectMedici.Common
