@@ -64,6 +64,27 @@ namespace Tests
             return connectionString;
         }
 
+        /// <summary>Runs a statement with the values as parameters @p0, @p1, …</summary>
+        public static void Execute(string connectionString, string sql, params object[] values)
+        {
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                var command = new SqlCommand(sql, connection);
+                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
+                command.ExecuteNonQuery();
+            }
+        }
+
+        public static object Scalar(string connectionString, string sql)
+        {
+            using (var connection = new SqlConnection(connectionString))
+            {
+                connection.Open();
+                return new SqlCommand(sql, connection).ExecuteScalar();
+            }
+        }
+
         private string Connection(string database) =>
             $"Data Source=127.0.0.1,{port};Initial Catalog={database};User ID=sa;Password=stand-in;Pooling=false";
 
@@ -100,12 +121,12 @@ namespace Tests
             throw new TimeoutException("Nothing listens on port " + port);
         }
 
-        private static Process Start(string file, string arguments) =>
-            Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true });
+        private static Process Start(string file, string arguments, bool redirect = false) =>
+            Process.Start(new ProcessStartInfo(file, arguments) { UseShellExecute = false, RedirectStandardOutput = redirect, RedirectStandardError = redirect });
 
         private static void Run(string file, string arguments)
         {
-            using (var process = Start(file, arguments))
+            using (var process = Start(file, arguments, true))
             {
                 process.StandardOutput.ReadToEnd();
                 process.WaitForExit();

@@ -39,25 +39,9 @@ namespace Tests
             plugin = new ServerManager(connectionString, 0, AppDomain.CurrentDomain.BaseDirectory, "LOCAL");
         }
 
-        private void Execute(string sql, params object[] values)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand(sql, connection);
-                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
-                command.ExecuteNonQuery();
-            }
-        }
+        private void Execute(string sql, params object[] values) => DatabaseFixture.Execute(connectionString, sql, values);
 
-        private object Scalar(string sql)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                return new SqlCommand(sql, connection).ExecuteScalar();
-            }
-        }
+        private object Scalar(string sql) => DatabaseFixture.Scalar(connectionString, sql);
 
         /// <summary>Calls a public method of the plug-in by name with Base64 JSON, as the host does, and decodes the reply.</summary>
         private static T Call<T>(ServerManager target, string method, object parameter)

@@ -16,20 +16,11 @@ namespace Tests
 
         public ServerInstancesTests(DatabaseFixture fixture) { this.fixture = fixture; }
 
-        private static void Execute(string connectionString, string sql)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                new SqlCommand(sql, connection).ExecuteNonQuery();
-            }
-        }
-
         [Fact]
         public void Settings_ReadOnceThenCachedAndUpdated()
         {
             string connectionString = fixture.CreateDatabase();
-            Execute(connectionString, "INSERT INTO Settings (Language, DimensioneMaxAllegatiMB) VALUES ('it-IT', 5)");
+            DatabaseFixture.Execute(connectionString, "INSERT INTO Settings (Language, DimensioneMaxAllegatiMB) VALUES ('it-IT', 5)");
 
             var manager = new ManagerServerInstances(connectionString);
             ServiceResult<DbSettings> read = manager.GetSettings(connectionString);
@@ -37,7 +28,7 @@ namespace Tests
             Assert.Equal("it-IT", read.Result.Language);
             Assert.Equal(5, read.Result.DimensioneMaxAllegatiMB);
 
-            Execute(connectionString, "UPDATE Settings SET DimensioneMaxAllegatiMB = 7");
+            DatabaseFixture.Execute(connectionString, "UPDATE Settings SET DimensioneMaxAllegatiMB = 7");
             Assert.Equal(5, manager.GetSettings().Result.DimensioneMaxAllegatiMB);
 
             ServiceResult<int> updated = manager.UpdateSettings(new DbSettings { Language = "it-IT", DimensioneMaxAllegatiMB = 9 });

@@ -39,25 +39,9 @@ namespace Tests
             manager = new ManagerUtenti(connectionString);
         }
 
-        private void Execute(string sql, params object[] values)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                var command = new SqlCommand(sql, connection);
-                for (int i = 0; i < values.Length; i++) command.Parameters.AddWithValue("@p" + i, values[i] ?? DBNull.Value);
-                command.ExecuteNonQuery();
-            }
-        }
+        private void Execute(string sql, params object[] values) => DatabaseFixture.Execute(connectionString, sql, values);
 
-        private object Scalar(string sql)
-        {
-            using (var connection = new SqlConnection(connectionString))
-            {
-                connection.Open();
-                return new SqlCommand(sql, connection).ExecuteScalar();
-            }
-        }
+        private object Scalar(string sql) => DatabaseFixture.Scalar(connectionString, sql);
 
         private void AddLogin(int id, string login, string password, int centro, DateTime dataPassword, short disabilitato = 0)
         {
